@@ -143,16 +143,15 @@ namespace DatRec
                         }
                         else
                         {
-                            // The text after ';' becomes DISCABS and DISCOUNT is left unset. The
-                            // QTY field is read from the comma split, so it still contains the ';'
-                            // part.
+                            // The text after ';' becomes DISCABS and DISCOUNT is left unset. QTY
+                            // is the part of the fifth comma field before the ';'.
                             liniiTranz.Add(new TLiniiTranz
                             {
                                 PRODNAME = SplitString(citire, 0, ',').Replace("\"", "")
                                 , VAT = SplitString(citire, 1, ',').Replace("\"", "")
                                 , PRICESIGN = SplitString(citire, 2, ',').Replace("\"", "")
                                 , UNITPRICE = SplitString(citire, 3, ',').Replace("\"", "")
-                                , QTY = SplitString(citire, 4, ',').Replace("\"", "")
+                                , QTY = SplitString(SplitString(citire, 4, ','), 0, ';').Replace("\"", "")
                                 , DISCABS = SplitString(citire, 1, ';').Replace("\"", "")
                             });
                         }

@@ -123,13 +123,15 @@ namespace DatRec
                             _56_CloseFiscal();
                             AsteaptaRaspuns();
                             if (Stare.Completat)
+                            {
                                 if (File.Exists("fiscal.dat"))
                                     StergeFiscal();
-                                else
-                                {
-                                    listaMesaje.Add("ERR4001");
-                                    SePotTrimiteComenzi = false;
-                                }
+                            }
+                            else
+                            {
+                                listaMesaje.Add("ERR4001");
+                                SePotTrimiteComenzi = false;
+                            }
                         }
                         else
                         {
@@ -351,10 +353,7 @@ namespace DatRec
                                 catch (Exception)
                                 {
                                     listaMesaje.Add("ERR3301");
-                                    // A bad date returns straight out of Main. The log end, the
-                                    // output list and the fiscal.dat check at the bottom are all
-                                    // skipped.
-                                    return;
+                                    break;
                                 }
 
                                 _79_FiscalMemoryByDateSummary(dtStart, dtEnd);
@@ -385,7 +384,7 @@ namespace DatRec
                                 catch (Exception)
                                 {
                                     listaMesaje.Add("ERR3301");
-                                    return;
+                                    break;
                                 }
 
                                 _94_FiscalMemoryByDateDetailed(dtStart, dtEnd);
@@ -402,14 +401,16 @@ namespace DatRec
 
                         #region HFOPT
                         case "HFOPT": // 5
-                            // When the argument count is wrong, the error is added but the code
-                            // still goes on to args[2], so a short argument list throws.
                             if (args.Length != 3)
+                            {
                                 listaMesaje.Add("ERR5001");
+                                break;
+                            }
                             string text = args[2];
                             if (ProcessHFO(args[1], ref text))
                             {
                                 _43_PrintingOptions(args[1] + text);
+                                AsteaptaRaspuns();
                                 if (Stare.Completat)
                                 {
                                     if (Stare.IsError()) listaMesaje.Add("ERR5002");
@@ -1342,9 +1343,7 @@ namespace DatRec
                     catch { break; }
                     break;
                 case 91: // Fserie
-                    // The output split only runs when the whole data equals "P". Since "P" has no
-                    // second field, the split cannot supply index 1 from it.
-                    if (Stare.DateRaspuns != "P") listaMesaje.Add("ERR0750"); else listaMesaje.Add(GetBrokenString(Stare.DateRaspuns, 1, ','));
+                    if (Stare.DateRaspuns != "P") listaMesaje.Add("ERR0750"); else listaMesaje.Add(GetBrokenString(Stare.DateRaspuns, 0, ','));
                     break;
                 case 97: // cote TVA
                     try
@@ -1771,7 +1770,7 @@ namespace DatRec
         /// <summary>
         /// Makes one polling pass over the port: it appends whatever bytes have arrived and decides
         /// whether the wait is over. AsteaptaRaspuns calls it in a loop until _continue is cleared.
-        /// If the port is closed, it returns without changing _continue.
+        /// If the port is closed, the wait ends with no reply.
         /// </summary>
         public static void CitestePort()
         {
@@ -1780,11 +1779,15 @@ namespace DatRec
             byte[] Buffer = new byte[6];
             if (!comport.IsOpen)
             {
+                _continue = false;
                 return;
             }
             int ReceiveCount = comport.BytesToRead;
             byte[] data = new byte[ReceiveCount];
-            comport.Read(data, 0, ReceiveCount);
+            // Mono's Read waits for data even when asked for none, so it is called only when bytes
+            // have arrived; otherwise a silent printer would never let the wait time out.
+            if (ReceiveCount > 0)
+                comport.Read(data, 0, ReceiveCount);
             // Bytes of 0x16 are dropped before the data is stored, so they never count toward the
             // length check below.
             byte[] data2 = data.Where(b => b != 0x16).ToArray();
