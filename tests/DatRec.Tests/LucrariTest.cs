@@ -17,17 +17,12 @@ namespace DatRec.Tests
         // A=5.00, B=3.60 on FP-550; F=4.50, G=5.00 on the other models.
         static string[] Bon(Sesiune s, string suma = "20.00")
         {
-            if (Settings550(s))
+            if (s.Model == "FP-550")
                 s.Scrie("vinzari.csv", Antet550, "\"Paine\",A,,2.50,2,,,", "\"Lapte\",B,,4.00,1,,-,10", "\"Multumim\",X,,,,,,");
             else
                 s.Scrie("vinzari.csv", "PRODNAME,VAT,PRICESIGN,UNITPRICE,QTY,DISCOUNT", "\"Paine\",F,,2.50,2,-10", "\"Oua\",G,,1.00,6;-1");
             s.Scrie("plati.csv", AntetPlati, "\"<TOTPRC>\",,,,", "\"Numerar\",,P,," + suma);
             return s.Ruleaza("REC", "vinzari.csv", "plati.csv");
-        }
-
-        static bool Settings550(Sesiune s)
-        {
-            return !Directory.Exists(s.Fisier(".local"));
         }
 
         static string Log(Sesiune s)
@@ -46,6 +41,11 @@ namespace DatRec.Tests
                 // No port at all: the wait ends and the command reports the missing reply.
                 s.OpresteImprimanta();
                 Assert.Contains("ERR4001", s.Ruleaza("PRINTER"));
+            }
+            using (var s = new Sesiune(limba: "ENG"))
+            {
+                Assert.Empty(s.Ruleaza("PRINTER"));
+                Assert.Contains("Command: 74", Log(s));
             }
         }
 

@@ -19,13 +19,14 @@ namespace DatRec.Tests
     {
         public static readonly string Radacina = CautaRadacina();
         public readonly string Dosar = Path.Combine(Path.GetTempPath(), "datrec-" + Guid.NewGuid().ToString("N"));
+        public readonly string Model;
         Process imprimanta;
 
-        public Sesiune(string model = "FP-550", string stare = "000000000000", string optiuni = "")
+        public Sesiune(string model = "FP-550", string stare = "000000000000", string optiuni = "", string limba = "ROM")
         {
+            Model = model;
             Directory.CreateDirectory(Dosar);
-            if (model != "FP-550")
-                ScrieSetari(model);
+            ScrieSetari(model, limba);
             PornesteImprimanta(model, stare, optiuni);
         }
 
@@ -41,7 +42,7 @@ namespace DatRec.Tests
         /// Writes the user settings where the program reads them: user.config in the folder that
         /// Mono keeps for this DatRec.exe under HOME.
         /// </summary>
-        void ScrieSetari(string model)
+        void ScrieSetari(string model, string limba)
         {
             string exe = Directory.GetFiles(Path.Combine(Radacina, "src", "bin"), "DatRec.exe", SearchOption.AllDirectories)
                 .OrderByDescending(File.GetLastWriteTime).First();
@@ -50,6 +51,7 @@ namespace DatRec.Tests
             Directory.CreateDirectory(dosar);
             File.WriteAllText(Path.Combine(dosar, "user.config"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><userSettings><DatRec.Properties.Settings>"
                 + "<setting name=\"Model\" serializeAs=\"String\"><value>" + model + "</value></setting>"
+                + "<setting name=\"Language\" serializeAs=\"String\"><value>" + limba + "</value></setting>"
                 + "</DatRec.Properties.Settings></userSettings></configuration>");
         }
 
