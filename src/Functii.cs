@@ -196,13 +196,13 @@ namespace DatRec
             {
                 if (linieTranz.DISCOUNT.Length > 0)
                 {
-                    // On other models a discount of zero is left out. Convert.ToInt16 throws on
-                    // decimals or on values outside the Int16 range. DISCOUNT takes priority over
-                    // DISCABS, and DISCABS is written after ';'.
-                    if (Convert.ToInt16(linieTranz.DISCOUNT) != 0) rez = rez + "," + linieTranz.DISCOUNT;
+                    // On other models a discount of zero is left out. Both discounts may have
+                    // decimals, written with '.'. DISCOUNT takes priority over DISCABS, and
+                    // DISCABS is written after ';'.
+                    if (Convert.ToDecimal(linieTranz.DISCOUNT, System.Globalization.CultureInfo.InvariantCulture) != 0) rez = rez + "," + linieTranz.DISCOUNT;
                 }
                 else if (linieTranz.DISCABS.Length > 0)
-                    if (Convert.ToInt16(linieTranz.DISCABS) != 0) rez = rez + ";" + linieTranz.DISCABS;
+                    if (Convert.ToDecimal(linieTranz.DISCABS, System.Globalization.CultureInfo.InvariantCulture) != 0) rez = rez + ";" + linieTranz.DISCABS;
             }
             return rez;
         }

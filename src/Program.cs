@@ -558,6 +558,7 @@ namespace DatRec
                                 }
                                 catch
                                 {
+                                    listaMesaje.Add("ERR0610");
                                 }
                             }
                             break;
@@ -881,6 +882,8 @@ namespace DatRec
                                 {
                                     LiniiTranzFile = new StreamReader(args[1]);
                                     PlatiTranzFile = new StreamReader(args[2]);
+                                    LiniiTranzFile.Close();
+                                    PlatiTranzFile.Close();
                                 }
                                 catch
                                 {
@@ -965,12 +968,11 @@ namespace DatRec
                                     }
                                     else
                                     {
-                                        // The first invalid payment line stops the payment loop,
-                                        // but it does not set an error flag by itself. A bad
-                                        // payment type alone still lets the receipt through with
-                                        // fewer payments.
+                                        // The first invalid payment line stops the payment loop
+                                        // and rejects the file, so nothing is sent.
                                         if (!LiniePLati.Contains(lt.PAYTYPE) && lt.PAYTYPE != "" || !FiscalList.Contains(lt.AMOUNTSIGN) && lt.AMOUNTSIGN != "")
                                         {
+                                            EroarePretReducere = true;
                                             break; //nu are sens sa continui pe platitranz daca am eroare
                                         }
 
@@ -1716,8 +1718,8 @@ namespace DatRec
             byte ETX = 0x05;
             byte ENQ = 0x03;
             string sumaTrans = string.Empty;
-            // The sequence number advances before every frame, including frames that are resent
-            // after a failure. Each request on the wire therefore carries a new number.
+            // The sequence number advances before every frame. A receipt step resent after a
+            // missing reply keeps its number (ExecutaComenziFiscal steps it back).
             IncSeqNo();
             Fct.ScrieLog(octeti.ComandaText + Comanda.ToString(), true);
             // The length counts 4 plus the data characters, offset by 0x20. For command 74 with
@@ -1796,9 +1798,9 @@ namespace DatRec
 
 
             // If nothing at all has arrived, the wait gives up after 1.5 seconds for most
-            // commands. Command 69 is excluded here. Commands 69, 79 and 94 instead get 20 seconds
-            // of silence before the wait stops.
-            if ((RaspunsImprimanta.Length == 0) && (t2.TotalMilliseconds > 1500) && (ComandaCurenta != 69))
+            // commands. Commands 69, 79 and 94 are excluded here and instead get 20 seconds of
+            // silence before the wait stops.
+            if ((RaspunsImprimanta.Length == 0) && (t2.TotalMilliseconds > 1500) && (ComandaCurenta != 69) && (ComandaCurenta != 79) && (ComandaCurenta != 94))
             {
                 _continue = false;
             }
@@ -1825,9 +1827,9 @@ namespace DatRec
                 }
                 else
                 {
-                    // Only command 42 gives up on a partial reply, after 3 seconds. For the other
-                    // commands, once any bytes have arrived, the loop keeps waiting for the rest.
-                    if ((t2.TotalMilliseconds > 3000) && (ComandaCurenta == 42))
+                    // A partial reply is given up after 3 seconds, or after 23 seconds for the
+                    // commands 69, 79 and 94, whose reply may begin only after 20 seconds.
+                    if ((t2.TotalMilliseconds > 3000) && (ComandaCurenta != 69) && (ComandaCurenta != 79) && (ComandaCurenta != 94) || (t2.TotalMilliseconds > 23000))
                         _continue = false;
                 }
             }
@@ -1988,7 +1990,12 @@ namespace DatRec
                 }
             }
             else
+            {
+                // With no reply the step may still have run. Its resend keeps this sequence
+                // number, so the printer then only repeats its reply instead of running it twice.
+                SeqNo--;
                 b = false;
+            }
 
             // A successful close is the only point where the receipt is known to be finished.
             // fiscal.dat is deleted first, and then the totals from the close reply are added to
@@ -2175,9 +2182,9 @@ namespace DatRec
                 }
             }
 
-            // This check sits outside the byte 0, bit 5, block. When both flags are set, ERR0401
-            // is added twice.
-            if (Stare.VerificaBit(Stare._0_GeneralPurpose, 2))
+            // This check sits outside the byte 0, bit 5, block, so it adds ERR0401 only when that
+            // block has not.
+            if (Stare.VerificaBit(Stare._0_GeneralPurpose, 2) && !Stare.VerificaBit(Stare._0_GeneralPurpose, 5))
             {
                 listaMesaje.Add("ERR0401");
             }

@@ -6,11 +6,15 @@ It opens a pty, links it at PATH (for example COM1 in DatRec's working folder, t
 PortName) and answers the frames that DatRec sends until it is stopped. It keeps just the state
 that a later command reads back. Mono needs serial_pty.so preloaded to open the pty (datrec.sh).
 
-usage: fiscal_printer.py PATH [--model FP-550|NAME] [--status HEX12] [--off]
+usage: fiscal_printer.py PATH [--model FP-550|NAME] [--status HEX12] [--off] [--slow|--cut|--lose CMD]
   --status  six status bytes (e.g. 200001000000: general error and out of paper) set in every reply
   --off     the printer is switched off: the port is there but nothing answers
+  --slow    the reply to command CMD comes 2 seconds late (a report that takes time to print)
+  --cut     the reply to command CMD lacks its last bytes (a garbled line)
+  --lose    the first reply to command CMD is lost after the command has run
+A frame sent again with the same sequence number gets the last reply again and is not run again.
 """
-import argparse, datetime, os, re, signal, sys, termios, tty
+import argparse, datetime, os, re, signal, sys, termios, time, tty
 from decimal import Decimal
 
 NUMAR = r'\d+(?:\.\d+)?'
@@ -317,6 +321,8 @@ def main():
     p.add_argument('--model', default='FP-550')
     p.add_argument('--status', default='000000000000')
     p.add_argument('--off', action='store_true')
+    for fault in ('--slow', '--cut', '--lose'):
+        p.add_argument(fault, type=int)
     a = p.parse_args()
     imprimanta = Imprimanta(a.model, bytes.fromhex(a.status))
     master, slave = os.openpty()
@@ -326,7 +332,7 @@ def main():
         os.remove(a.path)
     os.symlink(os.ttyname(slave), a.path)
     signal.signal(signal.SIGTERM, lambda *x: sys.exit(0))
-    tampon = b''
+    tampon, ultim = b'', (None, None)
     try:
         while True:
             tampon += os.read(master, 4096)
@@ -338,10 +344,17 @@ def main():
                 c, tampon = tampon[:tampon[1] - 0x20 + 6], tampon[tampon[1] - 0x20 + 6:]
                 if a.off or not cadru_valid(c):
                     continue
-                date, stare = imprimanta.raspunde(c[3], c[4:-6].decode('latin-1'))
+                if c != ultim[0]:
+                    date, stare = imprimanta.raspunde(c[3], c[4:-6].decode('latin-1'))
+                    ultim = (c, cadru(c[2], c[3], date.encode('latin-1'), stare))
+                    if c[3] == a.lose:
+                        a.lose = None
+                        continue
                 # A reply that the program never read (DRAWER does not wait) must not reach the next run.
                 termios.tcflush(slave, termios.TCIFLUSH)
-                os.write(master, cadru(c[2], c[3], date.encode('latin-1'), stare))
+                if c[3] == a.slow:
+                    time.sleep(2)
+                os.write(master, ultim[1][:-3] if c[3] == a.cut else ultim[1])
     finally:
         if os.path.islink(a.path):
             os.remove(a.path)

@@ -38,6 +38,9 @@ namespace DatRec.Tests
                 Assert.Empty(s.Ruleaza("PRINTER"));
                 s.PornesteImprimanta("FP-550", "000000000000", "--off");
                 Assert.Equal(new[] { "ERR4001" }, s.Ruleaza("PRINTER"));
+                // A reply that stops half way is given up too.
+                s.PornesteImprimanta("FP-550", "000000000000", "--cut 74");
+                Assert.Equal(new[] { "ERR4001" }, s.Ruleaza("PRINTER"));
                 // No port at all: the wait ends and the command reports the missing reply.
                 s.OpresteImprimanta();
                 Assert.Contains("ERR4001", s.Ruleaza("PRINTER"));
@@ -114,6 +117,9 @@ namespace DatRec.Tests
                 Assert.Contains("Comanda: 94", Log(s));
                 Assert.Equal(new[] { "ERR3301" }, s.Ruleaza("FUN", "MEM", "01.13.2026", "13.12.2026"));
                 Assert.Equal(new[] { "ERR3301" }, s.Ruleaza("FUN", "MEMDET", "01.12.2026", "1.12.2026"));
+                // A report that begins only after 2 seconds is still waited for.
+                s.PornesteImprimanta("FP-550", "000000000000", "--slow 79");
+                Assert.Empty(s.Ruleaza("FUN", "MEM", "01.12.2026", "13.12.2026"));
             }
         }
 
@@ -153,6 +159,7 @@ namespace DatRec.Tests
             {
                 Assert.Empty(s.Ruleaza("FCODE", "12345678901234", "Firma"));
                 Assert.Equal(new[] { "12345678901234,Firma" }, s.Ruleaza("FCODE"));
+                Assert.Equal(new[] { "ERR0610" }, s.Ruleaza("FCODE", "123", "Firma"));
             }
         }
 
@@ -298,6 +305,9 @@ namespace DatRec.Tests
                 Assert.Equal(new[] { "ERR2001" }, s.Ruleaza("REC", "gresit.csv", "plati.csv"));
                 Assert.Equal(new[] { "Total=1", "Fiscal=1" }, Bon(s));
                 Assert.False(File.Exists(s.Fisier("fiscal.dat")));
+                s.Scrie("plati.csv", AntetPlati, "\"Card\",,Z,,2.00", "\"Numerar\",,P,,20.00");
+                Assert.Equal(new[] { "ERR2002" }, s.Ruleaza("REC", "vinzari.csv", "plati.csv"));
+                Assert.False(File.Exists(s.Fisier("fiscal.dat")));
 
                 // A receipt interrupted after fiscal.dat was written is finished by REC alone.
                 var lista = new List<TComanda>();
@@ -315,7 +325,19 @@ namespace DatRec.Tests
                 Assert.Equal("TotalVATA=10.00", s.Ruleaza("DAYAMO")[0]);
             }
             using (var s = new Sesiune("FP-700"))
+            {
                 Assert.Equal(new[] { "Total=1", "Fiscal=1" }, Bon(s));
+                s.Scrie("vinzari.csv", "PRODNAME,VAT,PRICESIGN,UNITPRICE,QTY,DISCOUNT", "\"Oua\",G,,1.00,6;-0.50");
+                Assert.Equal(new[] { "Total=2", "Fiscal=2" }, s.Ruleaza("REC", "vinzari.csv", "plati.csv"));
+                Assert.Equal("TotalVATG=10.50", s.Ruleaza("DAYAMO")[6]);
+            }
+            // A sale whose reply is lost is resent with its sequence number, and not sold twice.
+            using (var s = new Sesiune(optiuni: "--lose 49"))
+            {
+                Bon(s);
+                Assert.Equal(new[] { "Total=1", "Fiscal=1" }, s.Ruleaza("REC"));
+                Assert.Equal("TotalVATA=5.00", s.Ruleaza("DAYAMO")[0]);
+            }
         }
 
         [Fact]
