@@ -317,7 +317,6 @@ namespace DatRec
 
         public List<TComanda> CitesteDinFiscal()
         {
-            List<TComanda> Comanda = new List<TComanda>();
             FileStream s = new FileStream("fiscal.dat", FileMode.Open);
             BinaryFormatter b = new BinaryFormatter();
             b.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
@@ -325,7 +324,7 @@ namespace DatRec
             // keeps it to the list, this assembly's types and basic value types.
             b.Binder = new FiscalBinder();
 
-            Comanda = (List<TComanda>)b.Deserialize(s);
+            List<TComanda> Comanda = (List<TComanda>)b.Deserialize(s);
 
             s.Close();
             return Comanda;

@@ -24,8 +24,6 @@ namespace DatRec
 
         static Functii Fct = new Functii();
 
-        static string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-        
         static List<String> listaMesaje;
 
         static StareImprimanta Stare = new StareImprimanta();
@@ -55,7 +53,6 @@ namespace DatRec
         static void Main(string[] args)
         {
             var random = new Random();
-            Constante constante = new Constante();
 
             var VATlist = new List<string>() { "A", "B", "C", "D", "E" };
             var VATlistALL = new List<string>() { "A", "B", "C", "D", "E", "F", "G" };
@@ -70,12 +67,8 @@ namespace DatRec
             //random SEQNO
             SeqNo = 0x20 + random.Next(40);
 
-            Char xff;
-            String nrChitFiscal = string.Empty;
-            string realZ, sw;
             string CommandParam;
             TimeSpan t2;
-            string mesaj_inainte_de_Z = string.Empty;
             DateTime mydtStart, mydtEnd;
             string dtStart, dtEnd;
             int decimals, multi;
@@ -115,8 +108,7 @@ namespace DatRec
                     {
                         // FCLOSE finishes an open receipt by paying with a tab as the total
                         // parameter and then closing. Only a successful close removes fiscal.dat.
-                        xff = '\t';
-                        _53_Total(xff.ToString());
+                        _53_Total("\t");
                         AsteaptaRaspuns();
                         if (Stare.Completat)
                         {
@@ -240,7 +232,7 @@ namespace DatRec
                                             listaMesaje.Add("ERR0402");
                                         }
                                         listaMesaje.Add(Stare.DateRaspuns);
-                                        listaMesaje.Add(DateTime.Now.ToString("dd-MM-yy HH:mm:ss").ToString());
+                                        listaMesaje.Add(DateTime.Now.ToString("dd-MM-yy HH:mm:ss"));
                                     }
                                 }
                             }
@@ -485,8 +477,6 @@ namespace DatRec
                                     {
                                         decimals = Convert.ToInt16(args[1]);
                                         multi = Convert.ToInt16(args[2]);
-                                        realZ = args[3];
-                                        sw = args[4];
                                         if (decimals < 0 || decimals > 3 || multi < 0 || multi > 5 || args[3].Length != 3 || args[4].Length != 7)
                                         {
                                             listaMesaje.Add("ERR0310");
@@ -816,8 +806,6 @@ namespace DatRec
                                     {
                                         decimals = Convert.ToInt16(args[1]);
                                         multi = Convert.ToInt16(args[2]);
-                                        realZ = args[3];
-                                        sw = args[4];
                                         if (decimals < 0 || decimals > 3 || multi < 0 || multi > 5 || args[3].Length != 3 || args[4].Length != 7)
                                         {
                                             listaMesaje.Add("ERR0210");
@@ -1048,10 +1036,6 @@ namespace DatRec
                                         break;
                                     }
                                 }
-
-                                nrChitFiscal = GetIntegerValue(Stare.DateRaspuns, 0, ',', 0).ToString();
-                                mesaj_inainte_de_Z = GetIntegerValue(Stare.DateRaspuns, 0, ',', 0).ToString();
-
                             }
                             else
                             {
@@ -1736,7 +1720,7 @@ namespace DatRec
             Comanda_Hexa += Convert.ToString(Comanda, 16).PadLeft(2, '0');
             for (int i = 0; i < dateComanda.Length; i++)
             {
-                Comanda_Hexa += Convert.ToString((int)dateComanda[i], 16).PadLeft(2, '0');
+                Comanda_Hexa += Convert.ToString(dateComanda[i], 16).PadLeft(2, '0');
             }
             Comanda_Hexa += Convert.ToString(ETX, 16).PadLeft(2, '0');
             // The sum is written as four hex digits. Each digit is then sent as '3' followed by
@@ -1778,7 +1762,6 @@ namespace DatRec
         {
             TimeSpan t2;
             Control ctr = new Control();
-            byte[] Buffer = new byte[6];
             if (!comport.IsOpen)
             {
                 _continue = false;
@@ -1939,8 +1922,7 @@ namespace DatRec
         /// </summary>
         public static void VerificaFiscalSiSterge()
         {
-            List<TComanda> LocalList = new List<TComanda>();
-            LocalList = Fct.CitesteDinFiscal();
+            List<TComanda> LocalList = Fct.CitesteDinFiscal();
             foreach (TComanda cmd in LocalList)
             {
                 if (cmd.NR_COMANDA == 56 && cmd.EXECUTAT == true)
@@ -2013,10 +1995,9 @@ namespace DatRec
         /// </summary>
         public static void StergeFiscal()
         {
-            string fiscal = @"fiscal.dat";
             try
             {
-                File.Delete(fiscal);
+                File.Delete("fiscal.dat");
             }
             catch { }
 
@@ -2206,8 +2187,6 @@ namespace DatRec
             lst.Add(String.Format(octeti.PrinterStatus + "{0} {1} {2} {3} {4} {5}", ByteToBinaryUnpacked(AStructure._0_GeneralPurpose), ByteToBinaryUnpacked(AStructure._1_GeneralPurpose),
                 ByteToBinaryUnpacked(AStructure._2_GeneralPurpose), ByteToBinaryUnpacked(AStructure._3_Switches), ByteToBinaryUnpacked(AStructure._4_FiscalMemory), ByteToBinaryUnpacked(AStructure._5_FiscalMemory)));
 
-            string verif = ByteToBinaryUnpacked(AStructure._0_GeneralPurpose);
-
             lst.Add("");
             for (int i = 0; i <= 7; i++)
             {
@@ -2285,9 +2264,7 @@ namespace DatRec
         /// </summary>
         public static String ByteToBinaryUnpacked(Byte AByte)
         {
-            string d = string.Empty;
-            d = Convert.ToString(AByte, 2).PadLeft(8, '0');
-            return d;
+            return Convert.ToString(AByte, 2).PadLeft(8, '0');
         }
 
         #endregion

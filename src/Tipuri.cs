@@ -36,8 +36,4 @@ namespace DatRec
     {
         public string DESCR1 = "", DESCR2 = "", PAYTYPE = "", AMOUNTSIGN = "", AMOUNT = "";
     }
-
-    class Constante
-    {
-    }
 }
