@@ -295,7 +295,7 @@ namespace DatRec
 
                             if (args[1].ToUpper() == "Z")
                             {
-                                _69__DailyClosure("0", true);
+                                _69_DailyClosure("0", true);
                                 AsteaptaRaspuns();
                                 if (Stare.Completat)
                                 {
@@ -311,7 +311,7 @@ namespace DatRec
 
                             if (args[1].ToUpper() == "X")
                             {
-                                _69__DailyClosure("2", true);
+                                _69_DailyClosure("2", true);
                                 AsteaptaRaspuns();
                                 if (Stare.Completat)
                                 {
@@ -858,12 +858,12 @@ namespace DatRec
 
                         #region REC
                         case "REC": // 19
-                            int nrItem = -1;
+                            int pozitieRC = -1;
 
                             if (args.Length > 1)
                             {
-                                bool EroareVatX = false;
-                                bool EroarePretReducere = false;
+                                bool EroareLiniiTranz = false;
+                                bool EroarePlatiTranz = false;
                                 StreamReader LiniiTranzFile;
                                 StreamReader PlatiTranzFile;
                                 try
@@ -919,18 +919,18 @@ namespace DatRec
                                             // to split it. Otherwise the file is rejected.
                                             if (lt.PRODNAME.Length > 25)
                                             {
-                                                nrItem = lt.PRODNAME.IndexOf("\\n");
-                                                if (nrItem == -1 || nrItem > 24)
-                                                    EroareVatX = true;
+                                                pozitieRC = lt.PRODNAME.IndexOf("\\n");
+                                                if (pozitieRC == -1 || pozitieRC > 24)
+                                                    EroareLiniiTranz = true;
                                             }
                                         }
                                         if (!VATlist.Contains(lt.VAT) && lt.VAT != "X" || !FiscalList.Contains(lt.PRICESIGN) && lt.PRICESIGN != "" || !FiscalList.Contains(lt.DISCSIGN) && lt.DISCSIGN != "" || lt.QTY.Length > 11)
-                                            EroareVatX = true;
+                                            EroareLiniiTranz = true;
                                     }
                                     else
                                     {
                                         if (!VATlistALL.Contains(lt.VAT) && lt.VAT != "X" || !FiscalList.Contains(lt.PRICESIGN) && lt.PRICESIGN != "" || lt.QTY.Length > 11)
-                                            EroareVatX = true;
+                                            EroareLiniiTranz = true;
                                     }
                                     // Lines with VAT "X" are printed as free text inside the
                                     // receipt instead of being sold.
@@ -947,7 +947,7 @@ namespace DatRec
                                 foreach (TPlatiTranz lt in ListaPlatiTranz)
                                 {
                                     if (!FiscalList.Contains(lt.AMOUNTSIGN) && lt.AMOUNTSIGN != "")
-                                        EroarePretReducere = true;
+                                        EroarePlatiTranz = true;
 
                                     //+ comanda Subtotal
                                     if (lt.DESCR1 == "<TOTPRC>")
@@ -960,7 +960,7 @@ namespace DatRec
                                         // and rejects the file, so nothing is sent.
                                         if (!LiniePLati.Contains(lt.PAYTYPE) && lt.PAYTYPE != "" || !FiscalList.Contains(lt.AMOUNTSIGN) && lt.AMOUNTSIGN != "")
                                         {
-                                            EroarePretReducere = true;
+                                            EroarePlatiTranz = true;
                                             break; //nu are sens sa continui pe platitranz daca am eroare
                                         }
 
@@ -968,10 +968,10 @@ namespace DatRec
                                         AdaugaComandaInLista(53, Fct.LiniePlataPrelucrata(lt), false);
                                     }
                                 }
-                                if (EroareVatX || EroarePretReducere)
+                                if (EroareLiniiTranz || EroarePlatiTranz)
                                 {
-                                    if (EroareVatX) listaMesaje.Add("ERR2001");
-                                    if (EroarePretReducere) listaMesaje.Add("ERR2002");
+                                    if (EroareLiniiTranz) listaMesaje.Add("ERR2001");
+                                    if (EroarePlatiTranz) listaMesaje.Add("ERR2002");
                                 }
                                 else
                                 {
@@ -1006,7 +1006,7 @@ namespace DatRec
                         case "TXT": // 22
 
                             #region Check if readable
-                            bool canRead = false;
+                            bool eroareLinie = false;
                             try
                             {
                                 // Only opens and closes the file to prove it is readable, before a
@@ -1055,20 +1055,19 @@ namespace DatRec
                                     if (Stare.IsError())
                                     {
                                         listaMesaje.Add("ERR2102");
-                                        // Despite its name, this flag means a line failed, and it
-                                        // skips closing the non-fiscal receipt.
-                                        canRead = true;
+                                        // A failed line skips closing the non-fiscal receipt.
+                                        eroareLinie = true;
                                         break;
                                     }
                                 }
                                 else
                                 {
                                     listaMesaje.Add("ERR4001");
-                                    canRead = true;
+                                    eroareLinie = true;
                                     break;
                                 }
                             }
-                            if (canRead) break;
+                            if (eroareLinie) break;
                             #endregion
 
                             #region Close non-fiscal
@@ -1537,7 +1536,7 @@ namespace DatRec
         /// Option "0" is the Z report and "2" is the X report. When the amounts are not to be
         /// emptied, "N" is appended, giving "0N" for example.
         /// </summary>
-        public static void _69__DailyClosure(string Option, bool EmptyOperatorAmounts)
+        public static void _69_DailyClosure(string Option, bool EmptyOperatorAmounts)
         {
             if (!EmptyOperatorAmounts)
                 Option += "N";
@@ -1698,9 +1697,9 @@ namespace DatRec
             string Comanda_Hexa = string.Empty;
             int X_EXT = 0x20;
             int suma = 0;
-            byte STX = 0x01;
-            byte ETX = 0x05;
-            byte ENQ = 0x03;
+            byte SOH = 0x01;
+            byte ENQ = 0x05;
+            byte ETX = 0x03;
             string sumaTrans = string.Empty;
             // The sequence number advances before every frame. A receipt step resent after a
             // missing reply keeps its number (ExecutaComenziFiscal steps it back).
@@ -1713,8 +1712,8 @@ namespace DatRec
             // The checksum adds the length byte, the sequence number, the command, the character
             // sum of the data as returned by SumaControl, and the 0x05 byte. The frame's first
             // byte is not part of the sum.
-            suma = Lungime + SeqNo + Comanda + Fct.SumaControl(dateComanda) + ETX;
-            Comanda_Hexa += Convert.ToString(STX, 16).PadLeft(2, '0');
+            suma = Lungime + SeqNo + Comanda + Fct.SumaControl(dateComanda) + ENQ;
+            Comanda_Hexa += Convert.ToString(SOH, 16).PadLeft(2, '0');
             Comanda_Hexa += Convert.ToString(Lungime, 16).PadLeft(2, '0');
             Comanda_Hexa += Convert.ToString(SeqNo, 16).PadLeft(2, '0');
             Comanda_Hexa += Convert.ToString(Comanda, 16).PadLeft(2, '0');
@@ -1722,7 +1721,7 @@ namespace DatRec
             {
                 Comanda_Hexa += Convert.ToString(dateComanda[i], 16).PadLeft(2, '0');
             }
-            Comanda_Hexa += Convert.ToString(ETX, 16).PadLeft(2, '0');
+            Comanda_Hexa += Convert.ToString(ENQ, 16).PadLeft(2, '0');
             // The sum is written as four hex digits. Each digit is then sent as '3' followed by
             // that digit, which gives the byte 0x30 plus the nibble. For example, a sum of 0x01A3
             // goes out as the bytes 30 31 3A 33. A sum above 0xFFFF would produce more than four
@@ -1732,7 +1731,7 @@ namespace DatRec
             {
                 Comanda_Hexa = Comanda_Hexa + '3' + sumaTrans[i];
             }
-            Comanda_Hexa += Convert.ToString(ENQ, 16).PadLeft(2, '0');
+            Comanda_Hexa += Convert.ToString(ETX, 16).PadLeft(2, '0');
             return Comanda_Hexa;
         }
         /// <summary>
