@@ -56,8 +56,8 @@ namespace DatRec
 
             var VATlist = new List<string>() { "A", "B", "C", "D", "E" };
             var VATlistALL = new List<string>() { "A", "B", "C", "D", "E", "F", "G" };
-            var FiscalList = new List<string>() { "+", "-" };
-            var LiniePLati = new List<string>() { "P", "N", "C", "D", "I", "J", "K", "L" };
+            var ListaSemne = new List<string>() { "+", "-" };
+            var TipuriPlati = new List<string>() { "P", "N", "C", "D", "I", "J", "K", "L" };
 
             // Only one copy may drive the serial port. If another process with the same executable
             // name is already running, this run kills itself before it sends anything.
@@ -924,12 +924,12 @@ namespace DatRec
                                                     EroareLiniiTranz = true;
                                             }
                                         }
-                                        if (!VATlist.Contains(lt.VAT) && lt.VAT != "X" || !FiscalList.Contains(lt.PRICESIGN) && lt.PRICESIGN != "" || !FiscalList.Contains(lt.DISCSIGN) && lt.DISCSIGN != "" || lt.QTY.Length > 11)
+                                        if (!VATlist.Contains(lt.VAT) && lt.VAT != "X" || !ListaSemne.Contains(lt.PRICESIGN) && lt.PRICESIGN != "" || !ListaSemne.Contains(lt.DISCSIGN) && lt.DISCSIGN != "" || lt.QTY.Length > 11)
                                             EroareLiniiTranz = true;
                                     }
                                     else
                                     {
-                                        if (!VATlistALL.Contains(lt.VAT) && lt.VAT != "X" || !FiscalList.Contains(lt.PRICESIGN) && lt.PRICESIGN != "" || lt.QTY.Length > 11)
+                                        if (!VATlistALL.Contains(lt.VAT) && lt.VAT != "X" || !ListaSemne.Contains(lt.PRICESIGN) && lt.PRICESIGN != "" || lt.QTY.Length > 11)
                                             EroareLiniiTranz = true;
                                     }
                                     // Lines with VAT "X" are printed as free text inside the
@@ -944,28 +944,28 @@ namespace DatRec
                                     }
                                 }
 
-                                foreach (TPlatiTranz lt in ListaPlatiTranz)
+                                foreach (TPlatiTranz lp in ListaPlatiTranz)
                                 {
-                                    if (!FiscalList.Contains(lt.AMOUNTSIGN) && lt.AMOUNTSIGN != "")
+                                    if (!ListaSemne.Contains(lp.AMOUNTSIGN) && lp.AMOUNTSIGN != "")
                                         EroarePlatiTranz = true;
 
                                     //+ comanda Subtotal
-                                    if (lt.DESCR1 == "<TOTPRC>")
+                                    if (lp.DESCR1 == "<TOTPRC>")
                                     {
-                                        AdaugaComandaInLista(51, Fct.LiniePlataSubTotalPrelucrata(lt, true, true, true), false);
+                                        AdaugaComandaInLista(51, Fct.LiniePlataSubTotalPrelucrata(lp, true, true, true), false);
                                     }
                                     else
                                     {
                                         // The first invalid payment line stops the payment loop
                                         // and rejects the file, so nothing is sent.
-                                        if (!LiniePLati.Contains(lt.PAYTYPE) && lt.PAYTYPE != "" || !FiscalList.Contains(lt.AMOUNTSIGN) && lt.AMOUNTSIGN != "")
+                                        if (!TipuriPlati.Contains(lp.PAYTYPE) && lp.PAYTYPE != "" || !ListaSemne.Contains(lp.AMOUNTSIGN) && lp.AMOUNTSIGN != "")
                                         {
                                             EroarePlatiTranz = true;
                                             break; //nu are sens sa continui pe platitranz daca am eroare
                                         }
 
                                         //+ comanda Total
-                                        AdaugaComandaInLista(53, Fct.LiniePlataPrelucrata(lt), false);
+                                        AdaugaComandaInLista(53, Fct.LiniePlataPrelucrata(lp), false);
                                     }
                                 }
                                 if (EroareLiniiTranz || EroarePlatiTranz)
@@ -1139,7 +1139,7 @@ namespace DatRec
         public static bool ProcessHFO(String Item, ref String text)
         {
             List<String> Sectiuni = new List<String>() { "0", "1", "2", "3", "4", "5", "6", "7", "A", "P", "L", "C", "I" };
-            List<Char> pattern1 = new List<Char>() { '0', '1' };
+            List<Char> cifreBinare = new List<Char>() { '0', '1' };
             // Sections are exactly one character from the list. Lowercase letters are rejected
             // because the item is not uppercased here.
             if (!(Sectiuni.Contains(Item) && Item.Length == 1))
@@ -1169,13 +1169,13 @@ namespace DatRec
                             return false;
                         for (int i = 0; i <= 3; i++)
                         {
-                            if (!pattern1.Contains(text[i])) return false;
+                            if (!cifreBinare.Contains(text[i])) return false;
                         }
                         break;
                     case "C":
                     case "L":
                     case "A":
-                        if ((text.Length != 1) || (!pattern1.Contains(text[0])))
+                        if ((text.Length != 1) || (!cifreBinare.Contains(text[0])))
                             return false;
                         break;
                     case "I":
@@ -1774,8 +1774,8 @@ namespace DatRec
                 comport.Read(data, 0, ReceiveCount);
             // Bytes of 0x16 are dropped before the data is stored, so they never count toward the
             // length check below.
-            byte[] data2 = data.Where(b => b != 0x16).ToArray();
-            RaspunsImprimanta = RaspunsImprimanta + Fct.ByteArrayToHexString(data2);
+            byte[] dateFaraSYN = data.Where(b => b != 0x16).ToArray();
+            RaspunsImprimanta = RaspunsImprimanta + Fct.ByteArrayToHexString(dateFaraSYN);
             t2 = DateTime.Now - t0;
 
 
@@ -1790,14 +1790,14 @@ namespace DatRec
                 if (((ComandaCurenta == 69) || (ComandaCurenta == 79) || (ComandaCurenta == 94)) && (t2.TotalMilliseconds > 20000) && (RaspunsImprimanta.Length == 0))
                 _continue = false;
 
-            byte[] buffer2 = Fct.HexStringToByteArray(RaspunsImprimanta);
-            if ((buffer2.Length > 1))
+            byte[] octetiRaspuns = Fct.HexStringToByteArray(RaspunsImprimanta);
+            if ((octetiRaspuns.Length > 1))
             {
                 // The frame is complete when its byte count equals the length byte minus 32, plus
                 // 6. For example, a length byte of 0x2A (42) means 42 - 32 + 6 = 16 bytes in
                 // total. Until the count matches, the received bytes stay in RaspunsImprimanta and
                 // the next pass adds to them.
-                if (buffer2.Length == buffer2[1] - 32 + 6)
+                if (octetiRaspuns.Length == octetiRaspuns[1] - 32 + 6)
                 {
                     // The status returned by parsing replaces Stare, so the fields set on the
                     // fresh instance in AsteaptaRaspuns are discarded at this point.
